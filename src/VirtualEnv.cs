@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-using CS.Base.Flow;
 
 namespace CS.Rescue.Map
 {
