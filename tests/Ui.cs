@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using CS.Base.Doc;
 using Xunit;
@@ -18,7 +19,8 @@ namespace CS.Rescue.Map.Tests
     {
         private readonly Queue<Action<Form>> _answers;
         private readonly HashSet<Form> _answered = new HashSet<Form>();
-        private readonly Timer _timer = new Timer { Interval = 50 };
+        private Form _quiet;
+        private readonly System.Windows.Forms.Timer _timer = new System.Windows.Forms.Timer { Interval = 50 };
         public static readonly List<string> Messages = new List<string>();
 
         public Ui(params Action<Form>[] answers)
@@ -28,13 +30,39 @@ namespace CS.Rescue.Map.Tests
             _timer.Tick += delegate
             {
                 Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !_answered.Contains(f));
-                if (top == null)
+                bool quiet = top != null && !Drawing(top);
+                if (!quiet || top != _quiet)
+                {
+                    _quiet = quiet ? top : null;
                     return;
+                }
                 _answered.Add(top);
                 Action<Form> answer = _answers.Count > 0 ? _answers.Dequeue() : Unexpected;
                 top.BeginInvoke(answer, top);
             };
             _timer.Start();
+        }
+
+        /// <summary>
+        /// Mono's file dialog draws the thumbnails of its pictures on a thread that waits for this one while it holds
+        /// the lock that closing the dialog takes: the drawing is stopped, and the dialog answered a tick after its lock is free.
+        /// </summary>
+        private static bool Drawing(Form form)
+        {
+            const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+            foreach (Control view in All(form))
+            {
+                FieldInfo field = view.GetType().GetField("thumbCreator", Hidden);
+                object creator = field == null ? null : field.GetValue(view);
+                if (creator == null)
+                    continue;
+                creator.GetType().GetField("stopped", Hidden).SetValue(creator, true);
+                object lockobject = creator.GetType().GetField("lockobject", Hidden).GetValue(creator);
+                if (!Monitor.TryEnter(lockobject))
+                    return true;
+                Monitor.Exit(lockobject);
+            }
+            return false;
         }
 
         /// <summary>
