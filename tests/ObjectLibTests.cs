@@ -59,7 +59,7 @@ namespace CS.Rescue.Map.Tests
             using (ObjectLib lib = new ObjectLib(ref VE))
             {
                 lib.Show();
-                using (Ui ui = new Ui(Define(files, "0.5", true)))
+                using (new Ui(Define(files, "0.5", true)))
                     Ui.Click(lib, "bt_AddObj");
                 EnvObjDesp first = Items(lib).Single();
                 Assert.Equal(new object[] { "box.png", "box.obj", "box.mtl", 0.5f, true },
@@ -67,7 +67,7 @@ namespace CS.Rescue.Map.Tests
                 foreach (string f in new[] { "box.png", "box.obj", "box.mtl", @"tex\box.png" })
                     Assert.True(File.Exists(EP + @"Design\Entity\" + f), f);
 
-                using (Ui ui = new Ui(Define(files, "0.3", false, Ui.Box("Yes"))))
+                using (new Ui(Define(files, "0.3", false, Ui.Box("Yes"))))
                     Ui.Click(lib, "bt_AddObj");
                 Assert.Equal(new[] { "The 3D object library has a object with same file name, overwrite?" }, Ui.Messages);
                 EnvObjDesp second = Items(lib).Single();
@@ -90,7 +90,7 @@ namespace CS.Rescue.Map.Tests
                     stayed = od.Visible;
                     Ui.Click(od, "bt_Cancel");
                 };
-                using (Ui ui = new Ui(okThenCancel, Ui.Box("OK")))
+                using (new Ui(okThenCancel, Ui.Box("OK")))
                     Ui.Click(lib, "bt_AddObj");
                 Assert.True(stayed);
                 Assert.Equal(new[] { "At least one file is not assigned!" }, Ui.Messages);
@@ -113,7 +113,7 @@ namespace CS.Rescue.Map.Tests
                 lib.Show();
                 Assert.Equal(new[] { placed, unused }, Items(lib));
                 ListBox list = Ui.Find<ListBox>(lib, "lB_Objects");
-                using (Ui ui = new Ui(Ui.Box("OK"), Ui.Box("OK")))
+                using (new Ui(Ui.Box("OK"), Ui.Box("OK")))
                 {
                     list.SelectedItem = null;
                     Ui.Click(lib, "bt_DeleteObject");
@@ -156,7 +156,7 @@ namespace CS.Rescue.Map.Tests
             using (ObjectLib lib = new ObjectLib(ref VE))
             {
                 lib.Show();
-                using (Ui ui = new Ui(Ui.Pick(csf), Ui.Box("Yes")))
+                using (new Ui(Ui.Pick(csf), Ui.Box("Yes")))
                     Ui.Click(lib, "bt_Import");
                 Assert.Equal(new[] { "The 3D Object : (" + old + ") is already existed!, overwrite?" }, Ui.Messages);
                 Assert.Equal(new[] { good.MyID }, Items(lib).Select(o => o.MyID));

@@ -20,6 +20,7 @@ namespace CS.Rescue.Map.Tests
         private readonly Queue<Action<Form>> _answers;
         private readonly HashSet<Form> _answered = new HashSet<Form>();
         private Form _quiet;
+        private const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
         private readonly System.Windows.Forms.Timer _timer = new System.Windows.Forms.Timer { Interval = 50 };
         public static readonly List<string> Messages = new List<string>();
 
@@ -49,7 +50,6 @@ namespace CS.Rescue.Map.Tests
         /// </summary>
         private static bool Drawing(Form form)
         {
-            const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
             foreach (Control view in All(form))
             {
                 FieldInfo field = view.GetType().GetField("thumbCreator", Hidden);
@@ -81,7 +81,7 @@ namespace CS.Rescue.Map.Tests
         {
             return box =>
             {
-                Messages.Add((string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+                Messages.Add((string)box.GetType().GetField("msgbox_text", Hidden).GetValue(box));
                 box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
             };
         }
