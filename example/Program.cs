@@ -16,7 +16,8 @@ namespace CS.Rescue.Map.Example
         static void Main()
         {
             string Design = CSF.Get(CSFolder.ExpPlugin) + @"Design\";
-            Directory.CreateDirectory(Design + @"Entity\");
+            string Entity = Design + @"Entity\";
+            Directory.CreateDirectory(Entity);
             string FieldFile = Design + "Field.FD";
             VirtualEnv VE = File.Exists(FieldFile) ? (VirtualEnv)BRASAREL.Archive.Load_XMLObj(FieldFile, typeof(VirtualEnv)) : new VirtualEnv();
 
@@ -26,7 +27,7 @@ namespace CS.Rescue.Map.Example
                 new XmlSerializer(typeof(VirtualEnv)).Serialize(fs, VE);
             // The pictures are written by GDI+, which takes the folder's own separators
             string Pictures = Path.Combine(CSF.Get(CSFolder.ExpPlugin), "Design");
-            new ObjToBMP().SaveObstacleBMP(Design + @"Entity\", VE,
+            new ObjToBMP().SaveObstacleBMP(Entity, VE,
                 Path.Combine(Pictures, FieldType.World1 + "_" + VirtualEnv.PFN_Obstacle),
                 Path.Combine(Pictures, FieldType.World2 + "_" + VirtualEnv.PFN_Obstacle));
         }
