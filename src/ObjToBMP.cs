@@ -73,9 +73,9 @@ namespace CS.Rescue.Map
             /// 拿到点坐标            
             try
             {
-                float x = Convert.ToSingle(vs[1]);
-                float y = Convert.ToSingle(vs[2]);
-                float z = Convert.ToSingle(vs[3]);
+                float x = Convert.ToSingle(vs[1], System.Globalization.CultureInfo.InvariantCulture);
+                float y = Convert.ToSingle(vs[2], System.Globalization.CultureInfo.InvariantCulture);
+                float z = Convert.ToSingle(vs[3], System.Globalization.CultureInfo.InvariantCulture);
 
                 int X = (int)((float)(x * CosA - z * SinA) * 200.0f + 0.5f + Offset.X);
                 int Z = (int)((float)(x * SinA + z * CosA) * 200.0f + 0.5f + Offset.Z);

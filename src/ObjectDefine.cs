@@ -98,8 +98,8 @@ namespace CS.Rescue.Map
                         String[] subDirs = texturePathFile.Split('\\');
                         for (int i = 0; i < subDirs.Length - 1; i++)
                         {
-                            if (Directory.Exists(_rootDir + subDirs[i]) == false)
-                                Directory.CreateDirectory(_rootDir + subDirs[i]);
+                            if (Directory.Exists(_rootDir + String.Join("\\", subDirs, 0, i + 1)) == false)
+                                Directory.CreateDirectory(_rootDir + String.Join("\\", subDirs, 0, i + 1));
                         }
                         /// 2: 复制文件
                         File.Copy(oldDir + texturePathFile, _rootDir + texturePathFile, true);
@@ -243,7 +243,7 @@ namespace CS.Rescue.Map
             this.tb_width.Name = "tb_width";
             this.tb_width.Size = new System.Drawing.Size(55, 22);
             this.tb_width.TabIndex = 0;
-            this.tb_width.Text = "0.3";
+            this.tb_width.Text = 0.3f.ToString();
             // 
             // tb_Height
             // 
@@ -252,7 +252,7 @@ namespace CS.Rescue.Map
             this.tb_Height.Name = "tb_Height";
             this.tb_Height.Size = new System.Drawing.Size(59, 22);
             this.tb_Height.TabIndex = 0;
-            this.tb_Height.Text = "0.3";
+            this.tb_Height.Text = 0.3f.ToString();
             // 
             // label1
             // 

@@ -7,7 +7,7 @@ namespace CS.Rescue.Map.Tests
     public class ObjToBMPTests
     {
         [Fact]
-        public void SaveObstacleBMP_DrawsLowFacesOfPlacedEntities_LeavesOutBackgroundAndOtherTypes()
+        public void SaveObstacleBMP_DrawsLowFacesOfPlacedEntities_LeavesOutBackgroundAndOtherTypes_AnyCulture()
         {
             string EP = Ui.NewExpPlugin();
             string entity = EP + @"Design\Entity\";
@@ -25,7 +25,9 @@ namespace CS.Rescue.Map.Tests
             VE.World2.FieldObjects.Add(new FieldObject { ObjType = FieldObjectType.Env_Entity, ObjID = rock.MyID });
             string bmp1 = Path.Combine(EP, "Obstacle1.bmp"), bmp2 = Path.Combine(EP, "Obstacle2.bmp");
 
-            new ObjToBMP().SaveObstacleBMP(entity, VE, bmp1, bmp2);
+            using (new Ui())
+                Ui.InGerman(() => new ObjToBMP().SaveObstacleBMP(entity, VE, bmp1, bmp2));
+            Assert.Empty(Ui.Messages);
 
             using (Bitmap w1 = new Bitmap(bmp1))
             using (Bitmap w2 = new Bitmap(bmp2))

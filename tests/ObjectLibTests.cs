@@ -14,18 +14,18 @@ namespace CS.Rescue.Map.Tests
         private readonly string EP = Ui.NewExpPlugin();
 
         /// <summary>
-        /// A picture, an .obj and an .mtl whose map_Kd texture stands in a sub-folder, in EP's Source folder.
+        /// A picture, an .obj and an .mtl whose map_Kd texture stands two folders deep, in EP's Source folder.
         /// </summary>
         private string[] MakeObjectFiles(string name)
         {
             string folder = Path.Combine(EP, "Source");
-            Directory.CreateDirectory(Path.Combine(folder, "tex"));
-            File.WriteAllText(Path.Combine(folder, "tex", name + ".png"), "texture");
+            Directory.CreateDirectory(Path.Combine(folder, "tex", "sub"));
+            File.WriteAllText(Path.Combine(folder, "tex", "sub", name + ".png"), "texture");
             string[] files = { Path.Combine(folder, name + ".png"), Path.Combine(folder, name + ".obj"), Path.Combine(folder, name + ".mtl") };
             using (Bitmap b = new Bitmap(4, 4))
                 b.Save(files[0]);
             File.WriteAllText(files[1], "# obj\nmtllib " + name + ".mtl\nv 0 0 0\nv 1 0 0\nv 0 0 1\nf 1 2 3\n");
-            File.WriteAllText(files[2], "newmtl m\n    map_Kd tex\\" + name + ".png\n");
+            File.WriteAllText(files[2], "newmtl m\n    map_Kd tex\\sub\\" + name + ".png\n");
             return files;
         }
 
@@ -59,12 +59,12 @@ namespace CS.Rescue.Map.Tests
             using (ObjectLib lib = new ObjectLib(ref VE))
             {
                 lib.Show();
-                using (new Ui(Define(files, "0.5", true)))
-                    Ui.Click(lib, "bt_AddObj");
+                using (new Ui(Define(files, "0,5", true)))
+                    Ui.InGerman(() => Ui.Click(lib, "bt_AddObj"));
                 EnvObjDesp first = Items(lib).Single();
-                Assert.Equal(new object[] { "box.png", "box.obj", "box.mtl", 0.5f, true },
-                    new object[] { first.DespFile, first.ObjFile, first.MtlFile, first.width, first.bBackgroundObj });
-                foreach (string f in new[] { "box.png", "box.obj", "box.mtl", @"tex\box.png" })
+                Assert.Equal(new object[] { "box.png", "box.obj", "box.mtl", 0.5f, 0.3f, true },
+                    new object[] { first.DespFile, first.ObjFile, first.MtlFile, first.width, first.height, first.bBackgroundObj });
+                foreach (string f in new[] { "box.png", "box.obj", "box.mtl", @"tex\sub\box.png" })
                     Assert.True(File.Exists(EP + @"Design\Entity\" + f), f);
 
                 using (new Ui(Define(files, "0.3", false, Ui.Box("Yes"))))

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -97,6 +98,23 @@ namespace CS.Rescue.Map.Tests
                 All(dialog).OfType<ComboBox>().First(c => c.Parent == label.Parent && Math.Abs(c.Top - label.Top) < 10).Text = file;
                 All(dialog).OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
             };
+        }
+
+        /// <summary>
+        /// Runs the code as on a German system, which writes a comma for the decimal point.
+        /// </summary>
+        public static void InGerman(Action run)
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                run();
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         public static void Click(Control form, string name)
