@@ -98,8 +98,9 @@ namespace CS.Rescue.Map
                         String[] subDirs = texturePathFile.Split('\\');
                         for (int i = 0; i < subDirs.Length - 1; i++)
                         {
-                            if (Directory.Exists(_rootDir + String.Join("\\", subDirs, 0, i + 1)) == false)
-                                Directory.CreateDirectory(_rootDir + String.Join("\\", subDirs, 0, i + 1));
+                            String subDir = _rootDir + String.Join("\\", subDirs, 0, i + 1);
+                            if (Directory.Exists(subDir) == false)
+                                Directory.CreateDirectory(subDir);
                         }
                         /// 2: 复制文件
                         File.Copy(oldDir + texturePathFile, _rootDir + texturePathFile, true);
