@@ -27,7 +27,7 @@ namespace CS.Rescue.Map
             InitializeComponent();
         }
 
-        private void ObjectDesign_Load(object sender, EventArgs e)
+        private void ObjectLib_Load(object sender, EventArgs e)
         {
             foreach (EnvObjDesp d in _VE.EnvObjLib)
                 lB_Objects.Items.Add(d);
@@ -40,14 +40,14 @@ namespace CS.Rescue.Map
             foreach(object o in lB_Objects.Items)
                 tVE.EnvObjLib.Add((EnvObjDesp)o);
 
-            ObjectDefine VE = new ObjectDefine(SourceDir,ref tVE);
+            ObjectDefine OD = new ObjectDefine(SourceDir,ref tVE);
 
-            if (VE.ShowDialog() == DialogResult.OK)
+            if (OD.ShowDialog() == DialogResult.OK)
             {
-                EnvObjDesp  Del_EnvOBJ = VE.GetEnv_Del();
+                EnvObjDesp  Del_EnvOBJ = OD.GetEnv_Del();
                 if (Del_EnvOBJ != null)
                     lB_Objects.Items.Remove(Del_EnvOBJ);                       
-                lB_Objects.Items.Add (VE.GetEnvObj());
+                lB_Objects.Items.Add (OD.GetEnvObj());
             }
         }
 
@@ -289,7 +289,7 @@ namespace CS.Rescue.Map
             this.Controls.Add(this.label1);
             this.Controls.Add(this.lB_Objects);
             this.Name = "ObjectLib";
-            this.Load += new EventHandler(this.ObjectDesign_Load);
+            this.Load += new EventHandler(this.ObjectLib_Load);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
