@@ -64,10 +64,9 @@ namespace CS.Rescue.Map
             if (File.Exists(tb_MtlFile.Text) == false)
                 return;
             String mtlFile;
-            String oldDir, mtlFileRealName;
+            String oldDir;
             mtlFile = Path.GetFileName(tb_MtlFile.Text);
-            mtlFileRealName = tb_MtlFile.Text.Remove(tb_MtlFile.Text.Length - mtlFile.Length);
-            oldDir = mtlFileRealName;
+            oldDir = tb_MtlFile.Text.Remove(tb_MtlFile.Text.Length - mtlFile.Length);
             if (tb_MtlFile.Text.Equals(_rootDir + mtlFile, StringComparison.InvariantCultureIgnoreCase)==false)
                 File.Copy(tb_MtlFile.Text, _rootDir + mtlFile, true);
             /// 拿到MTL文件, 找贴图文件名
