@@ -150,25 +150,25 @@ namespace CS.Rescue.Map
                 }
                 env.width = Convert.ToSingle(tb_width.Text);
                 env.height = Convert.ToSingle(tb_Height.Text);
-                String pngFile_full = Path.GetFileName(tb_PicFile.Text);
-                String objFile_full = Path.GetFileName(tb_ObjFile.Text);
-                String mtlFile_full = Path.GetFileName(tb_MtlFile.Text);
+                String despFile = Path.GetFileName(tb_PicFile.Text);
+                String objFile = Path.GetFileName(tb_ObjFile.Text);
+                String mtlFile = Path.GetFileName(tb_MtlFile.Text);
                 foreach (EnvObjDesp evd in _VE.EnvObjLib)
                 {
-                    if (evd.DespFile.Equals(pngFile_full) == true ||
-                        evd.MtlFile.Equals(mtlFile_full) == true ||
-                        evd.ObjFile.Equals(objFile_full) == true)
+                    if (evd.DespFile.Equals(despFile) == true ||
+                        evd.MtlFile.Equals(mtlFile) == true ||
+                        evd.ObjFile.Equals(objFile) == true)
                     {
                         if (RscSYS.Show("The 3D object library has a object with same file name, overwrite?", "3D物体库有同名的物体文件，覆盖文件?", RscSYS.Get("Overwrite?", "覆盖?"), MessageBoxButtons.YesNo) == DialogResult.Yes)
                         {
-                            OverWriteEnvObj(evd, pngFile_full, objFile_full, mtlFile_full);
+                            OverWriteEnvObj(evd, despFile, objFile, mtlFile);
                             this.DialogResult = DialogResult.OK;
                             this.Close();
                         }
                         return;
                     }
                 }
-                OverWriteEnvObj(null, pngFile_full, objFile_full, mtlFile_full);
+                OverWriteEnvObj(null, despFile, objFile, mtlFile);
                 this.DialogResult = DialogResult.OK;
                 this.Close();
             }
