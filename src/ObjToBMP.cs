@@ -77,9 +77,9 @@ namespace CS.Rescue.Map
                 float y = Convert.ToSingle(vs[2], System.Globalization.CultureInfo.InvariantCulture);
                 float z = Convert.ToSingle(vs[3], System.Globalization.CultureInfo.InvariantCulture);
 
-                int X = (int)((float)(x * CosA - z * SinA) * 200.0f + 0.5f + Offset.X);
-                int Z = (int)((float)(x * SinA + z * CosA) * 200.0f + 0.5f + Offset.Z);
-                int Y = (int)((float)(y) * 200.0f + 0.5f);
+                int X = (int)((x * CosA - z * SinA) * 200.0f + 0.5f + Offset.X);
+                int Z = (int)((x * SinA + z * CosA) * 200.0f + 0.5f + Offset.Z);
+                int Y = (int)(y * 200.0f + 0.5f);
                 return new V3(X, Y, Z);
             }
             catch
@@ -95,7 +95,7 @@ namespace CS.Rescue.Map
                 return;
             if (objFile == null)
                 return;
-            Offset = new V3((int)((float)(bmp.Width / 2) - X * 200.0f + 0.5f), 0, (int)((float)(bmp.Height / 2) - Z * 200.0f + 0.5f));
+            Offset = new V3((int)(bmp.Width / 2 - X * 200.0f + 0.5f), 0, (int)(bmp.Height / 2 - Z * 200.0f + 0.5f));
             StreamReader sr;
             sr = File.OpenText(objFile);
             List<V3> v = new List<V3>();
