@@ -67,7 +67,7 @@ namespace CS.Rescue.Map.Tests
         }
 
         /// <summary>
-        /// A window that no answer waits for is noted and closed, so that a broken job fails and does not hang.
+        /// A window that no answer waits for is noted and closed, so that its test fails and does not hang.
         /// </summary>
         private static void Unexpected(Form form)
         {
